@@ -99,6 +99,7 @@ public static class Player
         }
         Engine.RunFrame( FrameTime );
         Input.SetMouse( Input.mousePosition, false, false );
+        Engine.RunFrame( FrameTime );
     }
 
     /// <summary>

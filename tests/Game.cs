@@ -74,6 +74,7 @@ static class Game
     {
         while( At( "UI/Dialogue" ).activeSelf )
             Do( "click UI/Dialogue/ContinueButton" );
+        Engine.RunFrame( Player.FrameTime );
     }
 
     public static List<StarBehaviour> Stars( string constellation )

@@ -45,6 +45,8 @@ public class StageTests
         Assert.Equal( new[] { "KalimbaHit 0.50" }, Engine.PlayedSounds );
         Assert.Equal( 0, Game.Count( "Line" ) );
 
+        pegasus[0].AddNeighbour( andromeda[1] );
+        Assert.DoesNotContain( andromeda[1], pegasus[0].NeighbourStars );
         Game.Tap( pegasus[1] );
         Assert.True( andromeda[0].Selection.activeSelf );
         Assert.Equal( 1, Game.Count( "Line" ) );
@@ -174,6 +176,7 @@ public class StageTests
         Player.Wait( 1.1f );
         Game.Find( "Pegasus" );
         Game.Continue();
+        Assert.False( Game.At( "UI/OSD/BackButton/ThrobSprite" ).activeSelf );
         Game.Find( "Andromeda" );
         Game.Continue();
         Player.Wait( 0.1f );

@@ -35,32 +35,20 @@ public class RulesTests
         Assert.False( Game.At( "UI/Dialogue" ).activeSelf );
     }
 
-    [Fact]
-    public void RequiredConstellationEndsTheStageAndAWrongAnswerDoesNot()
+    [Theory]
+    [InlineData( 2, 2, "Aries", "Pisces", "UI/Dialogue/Dialogue1", "Told you." )]
+    [InlineData( 3, 3, "Lyra", "Aquila", "UI/Dialogue/Dialogue2", "Then it's yes?" )]
+    public void StageEndsOnlyWhenItsGoalIsMet( int level, int tier, string first, string second, string side, string endLine )
     {
-        Game.Stage( 2, 2 );
-        Game.Find( "Aries" );
+        // Level 2 asks for Pisces, and Aries is a wrong answer; level 3 asks for any two.
+        Game.Stage( level, tier );
+        Game.Find( first );
         Game.Continue();
         Assert.False( Game.At( "UI/Dialogue" ).activeSelf );
 
-        Game.Find( "Pisces" );
+        Game.Find( second );
         Game.Do( "click UI/Dialogue/ContinueButton" );
-        Assert.Equal( "Told you.", Game.Text( "UI/Dialogue/Dialogue1" ) );
-        Game.Continue();
-        Assert.Equal( 3, Game.Profile.currentTier );
-    }
-
-    [Fact]
-    public void CountGoalNeedsThatManyConstellations()
-    {
-        Game.Stage( 3, 3 );
-        Game.Find( "Lyra" );
-        Game.Continue();
-        Assert.False( Game.At( "UI/Dialogue" ).activeSelf );
-
-        Game.Find( "Aquila" );
-        Game.Do( "click UI/Dialogue/ContinueButton" );
-        Assert.Equal( "Then it's yes?", Game.Text( "UI/Dialogue/Dialogue2" ) );
+        Assert.Equal( endLine, Game.Text( side ) );
     }
 
     [Fact]

@@ -13,11 +13,7 @@ namespace UnityEngine
 
         public static void Destroy( Object obj )
         {
-            GameObject gameObject = obj as GameObject;
-            if( gameObject != null )
-                Engine.Remove( gameObject );
-            else if( (object)obj != null )
-                obj.m_destroyed = true;
+            Engine.Remove( (GameObject)obj );
         }
 
         public static Object Instantiate( Object original )

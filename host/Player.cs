@@ -207,7 +207,7 @@ public static class Player
                 text.Append( "glow at " + Format( Camera.main.WorldToScreenPoint( gameObject.transform.position ) ) + "\n" );
             lines += gameObject.GetComponent<LineRenderer>() != null ? 1 : 0;
             minorStars += gameObject.name == "SmallStar" ? 1 : 0;
-            if( gameObject.name == "Planet" && Engine.SceneName == "Stargazing" )
+            if( gameObject.name == "Planet" )
                 text.Append( "planet Mars shown\n" );
         }
 

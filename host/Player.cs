@@ -125,6 +125,8 @@ public static class Player
         UISlider slider = target == null ? null : target.GetComponent<UISlider>();
         if( slider == null )
             return "no slider at " + path + "\n";
+        if( !target.activeInHierarchy )
+            return path + " is hidden\n";
 
         slider.sliderValue = value;
         return string.Empty;
@@ -198,6 +200,12 @@ public static class Player
                 text.Append( "silhouette " + path + " " + sprite.spriteName + "\n" );
             if( sprite != null && ( gameObject.name == "Fader" || gameObject.name == "Box" ) )
                 text.Append( gameObject.name.ToLower() + " at " + Format( gameObject.transform.localPosition ) + " size " + Format( gameObject.transform.localScale ) + " alpha " + Format( sprite.alpha ) + "\n" );
+            if( gameObject.name.StartsWith( "Backing" ) && sprite != null )
+                text.Append( "backing " + path + " size " + Format( gameObject.transform.localScale ) + "\n" );
+            if( gameObject.name == "ThrobSprite" )
+                text.Append( "throb " + path + "\n" );
+            if( gameObject.GetComponent<ParticleSystem>() != null && gameObject.GetComponent<ParticleSystem>().isPlaying )
+                text.Append( "highlight at " + Format( gameObject.transform.position ) + "\n" );
             if( star != null && star.Selection != null )
             {
                 string state = star.ParentConstellation.Completed ? " locked in" : star.Selection.activeSelf ? " selected" : "";

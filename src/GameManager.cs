@@ -102,9 +102,9 @@ public class GameManager : MonoBehaviour
 
 		if( m_uiManager.tutorialTip )
 		{
-			// A tip is only chosen while none is showing and no dialogue runs, so this branch
-			// picks again each time a tip closes.
-			if( !m_uiManager.tutorialTip.gameObject.activeSelf && !m_uiManager.InDialogue )
+			// A tip is only chosen while none is showing and no dialogue or screen fade runs, so
+			// this branch picks again each time a tip closes.
+			if( !m_uiManager.tutorialTip.gameObject.activeSelf && !m_uiManager.InDialogue && !m_uiManager.osd.IsFading() )
 			{
 				int currentTier = ProfileManager.ActiveProfileData.currentTier;
 

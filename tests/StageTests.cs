@@ -11,6 +11,7 @@ public class StageTests
         Game.Start();
         Game.Open( "Stargazing" );
         StarBehaviour[] stars = Game.Stars( "Triangulum" ).ToArray();
+        Assert.NotNull( stars[0].Selection );
         Assert.Equal( new Vector3( -4.0f, 1.0f, -1.0f ), stars[0].transform.position );
         Assert.Equal( 0.5f, stars[0].transform.localScale.x );
         Assert.Equal( 0.7f, stars[1].transform.localScale.x );
@@ -256,5 +257,18 @@ public class StageTests
         tip.SendTipEvent( TutorialTip.TipEvent.EVENT_CONSTELLATIONFOUND );
         Engine.RunFrame( Player.FrameTime );
         Assert.Equal( "Discover one constellation.", Game.Text( "UI/TutorialTip/TipLabel" ) );
+
+        // No tip on any frame of the fade-in, once its dialogue is read, or of the fade-out.
+        Game.Start();
+        Game.Profile.currentTier = 3;
+        GameManager.LevelIndex = 3;
+        Game.Open( "Stargazing" );
+        Game.Continue();
+        for( ; Camera.main.GetComponent<UIManager>().osd.IsFading(); Engine.RunFrame( Player.FrameTime ) )
+            Assert.False( Game.At( "UI/TutorialTip" ).activeSelf );
+        Game.Do( "wait 0.1", "click UI/OSD/BackButton", "click UI/Popup/OKButton" );
+        Assert.Equal( "Discover two constellations.", Game.Text( "UI/TutorialTip/TipLabel" ) );
+        for( ; Engine.SceneName == "Stargazing"; Engine.RunFrame( Player.FrameTime ) )
+            Assert.False( Game.At( "UI/TutorialTip" ).activeSelf );
     }
 }

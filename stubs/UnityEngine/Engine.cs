@@ -62,12 +62,17 @@ namespace UnityEngine
         {
             Time.deltaTime = seconds;
 
-            foreach( Behaviour behaviour in Behaviours() )
+            // Objects made during Start start in the same frame, before any Update.
+            for( bool started = true; started; )
             {
-                if( !behaviour.m_started && behaviour.enabled && behaviour.gameObject.activeInHierarchy )
+                started = false;
+                foreach( Behaviour behaviour in Behaviours() )
                 {
-                    behaviour.m_started = true;
-                    Call( behaviour, "Start" );
+                    if( !behaviour.m_started && behaviour.enabled && behaviour.gameObject.activeInHierarchy )
+                    {
+                        behaviour.m_started = started = true;
+                        Call( behaviour, "Start" );
+                    }
                 }
             }
 

@@ -190,6 +190,7 @@ public static class Player
             UISlider slider = gameObject.GetComponent<UISlider>();
             UISprite sprite = gameObject.GetComponent<UISprite>();
             StarBehaviour star = gameObject.GetComponent<StarBehaviour>();
+            ParticleSystem particles = gameObject.GetComponent<ParticleSystem>();
             if( label != null && label.text.Length > 0 )
                 text.Append( "label " + path + ": " + label.text.Replace( "\n", "\\n" ) + "\n" );
             if( button != null )
@@ -204,7 +205,7 @@ public static class Player
                 text.Append( "backing " + path + " size " + Format( gameObject.transform.localScale ) + "\n" );
             if( gameObject.name == "ThrobSprite" )
                 text.Append( "throb " + path + "\n" );
-            if( gameObject.GetComponent<ParticleSystem>() != null && gameObject.GetComponent<ParticleSystem>().isPlaying )
+            if( particles != null && particles.isPlaying )
                 text.Append( "highlight at " + Format( gameObject.transform.position ) + "\n" );
             if( star != null && star.Selection != null )
             {

@@ -88,7 +88,7 @@ public class AnimLookup : MonoBehaviour
         if (!m_facingRight)
         {
             // Mirrors the frame by starting at its right edge and negating the width.
-            offsetX += frameWidth - 1;
+            offsetX += frameWidth;
             uvOrigin.x = offsetX / (float)tex.width;
             uvDims.x *= -1.0f;
         }

@@ -58,9 +58,11 @@ public class InputManager : MonoBehaviour
                             m_initialPinchSize = Vector2.Distance( new Vector2( Input.mousePosition.x, Input.mousePosition.y ), screenCentre );
 
                         // Distance is never negative, so this flip has no effect; a zero start
-                        // distance is not guarded here.
+                        // distance is measured again on the next frame.
                         if( m_initialPinchSize < 0.0f )
                             m_initialPinchSize = -m_initialPinchSize;
+                        if( m_initialPinchSize == 0.0f )
+                            m_zooming = false;
                     }
                     else
                     {
@@ -177,10 +179,10 @@ public class InputManager : MonoBehaviour
                         }
                         else
                         {
+                            // The start point stays put through the warm-up, so slow drags add up.
                             m_panWarming = true;
+                            m_lastTouchPosition = panPosition;
                         }            
-
-                        m_lastTouchPosition = panPosition;
                     }
                     else
                     {

@@ -145,7 +145,7 @@ public class Menu : MonoBehaviour
         }
 
         // Settings open: every act and stage button is disabled, and re-enabled once settings
-        // closes.
+        // closes, save completed stages below tier 11.
         if( m_uiManager.settings.gameObject.activeSelf == true )
         {
             // If settings is active, disable all buttons
@@ -170,15 +170,15 @@ public class Menu : MonoBehaviour
             // If settings isn't active, enable all buttons
             ActivateActButtons();
 
-            // ActivateActButtons has already enabled every stage button, so this loop only repeats
-            // that for incomplete stages.
+            // ActivateActButtons has enabled every stage button, so completed stages are disabled
+            // again, as when the list was built.
             foreach( UIButton button in m_stageButtons )
             {
                 int stage = button.GetComponent<StageButton>().stageIndex;
 
-                if( ProfileManager.ActiveProfileData.IsLevelComplete( stage ) == false )
+                if( ProfileManager.ActiveProfileData.currentTier < 11 && ProfileManager.ActiveProfileData.IsLevelComplete( stage ) == true )
                 {
-                    button.isEnabled = true;
+                    button.isEnabled = false;
                 }
             }
         }

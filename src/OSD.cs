@@ -121,6 +121,7 @@ public class OSD : MonoBehaviour {
 		float uiHeight = Camera.main.GetComponent<UIManager>().uiRoot.activeHeight;
 		float pixelsToWorld = uiHeight / Screen.height;
 	
+		m_box.gameObject.SetActive(true);
 		m_name.gameObject.SetActive(true);
 		
 		Debug.Log("world box x: "+boxExtent.x+", y: "+boxExtent.y+"(width: "+boxExtent.width+", height: "+boxExtent.height+")");

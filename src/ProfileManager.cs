@@ -52,19 +52,34 @@ public class ProfileManager : MonoBehaviour
                     readerSettings.ProhibitDtd = true;
                     readerSettings.XmlResolver = null;
 
-                    using( XmlReader xmlReader = XmlReader.Create( fileStream, readerSettings ) )
-                        s_activeProfile = xmlSerializer.Deserialize( xmlReader ) as Profile;
+                    try
+                    {
+                        using( XmlReader xmlReader = XmlReader.Create( fileStream, readerSettings ) )
+                            s_activeProfile = xmlSerializer.Deserialize( xmlReader ) as Profile;
+                    }
+                    catch( System.InvalidOperationException )
+                    {
+                        Debug.Log( "data could not be loaded" );
+                        fileStream.Close();
+                        Save( false );
+                        return;
+                    }
 
                     // An unreadable, empty or missing file is overwritten with the current
-                    // profile, which may still be null here.
+                    // profile, which may still be null here. The read stream is closed first so
+                    // that Save can open the file for writing.
                     if( s_activeProfile == null )
+                    {
+                        fileStream.Close();
                         Save( false );
+                    }
                     else
                         Debug.Log( "data loaded from " + s_profileFilePath );
                 }
                 else
                 {
                     Debug.Log( "data could not be loaded" );
+                    fileStream.Close();
                     Save( false );
                 }
 

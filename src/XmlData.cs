@@ -1,6 +1,7 @@
 using UnityEngine;
 using AnimationOrTween;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -137,7 +138,7 @@ public class XmlData : MonoBehaviour
             // Get the size of the orthographic camera.
             if( levelContentNode.Name == "Size" )
             {
-                orthoSize = float.Parse( levelContentNode.InnerText );
+                orthoSize = float.Parse( levelContentNode.InnerText, CultureInfo.InvariantCulture );
             }
             else if( levelContentNode.Name == "ShowMarsInTier" )
             {
@@ -152,7 +153,7 @@ public class XmlData : MonoBehaviour
             }
             else if( levelContentNode.Name == "HorizonY" )
             {
-                horizonY = float.Parse( levelContentNode.InnerText );
+                horizonY = float.Parse( levelContentNode.InnerText, CultureInfo.InvariantCulture );
             }
             // Set the sky colour.
             else if( levelContentNode.Name == "BaseColour" )
@@ -165,15 +166,15 @@ public class XmlData : MonoBehaviour
                 {
                     if( colourNodeInner.Name == "r" )
                     {
-                        r = float.Parse( colourNodeInner.InnerText );
+                        r = float.Parse( colourNodeInner.InnerText, CultureInfo.InvariantCulture );
                     }
                     if( colourNodeInner.Name == "g" )
                     {
-                        g = float.Parse( colourNodeInner.InnerText );
+                        g = float.Parse( colourNodeInner.InnerText, CultureInfo.InvariantCulture );
                     }
                     if( colourNodeInner.Name == "b" )
                     {
-                        b = float.Parse( colourNodeInner.InnerText );
+                        b = float.Parse( colourNodeInner.InnerText, CultureInfo.InvariantCulture );
                     }
                 }
 
@@ -188,15 +189,15 @@ public class XmlData : MonoBehaviour
                 {
                     if( colourNodeInner.Name == "r" )
                     {
-                        r = float.Parse( colourNodeInner.InnerText );
+                        r = float.Parse( colourNodeInner.InnerText, CultureInfo.InvariantCulture );
                     }
                     if( colourNodeInner.Name == "g" )
                     {
-                        g = float.Parse( colourNodeInner.InnerText );
+                        g = float.Parse( colourNodeInner.InnerText, CultureInfo.InvariantCulture );
                     }
                     if( colourNodeInner.Name == "b" )
                     {
-                        b = float.Parse( colourNodeInner.InnerText );
+                        b = float.Parse( colourNodeInner.InnerText, CultureInfo.InvariantCulture );
                     }
                 }
 
@@ -286,11 +287,11 @@ public class XmlData : MonoBehaviour
                         {
                             if( starNodeContent.Name == "posX" )
                             {
-                                starX = float.Parse( starNodeContent.InnerText );
+                                starX = float.Parse( starNodeContent.InnerText, CultureInfo.InvariantCulture );
                             }
                             else if( starNodeContent.Name == "posY" )
                             {
-                                starY = float.Parse( starNodeContent.InnerText );
+                                starY = float.Parse( starNodeContent.InnerText, CultureInfo.InvariantCulture );
                             }
                             else if( starNodeContent.Name == "neighbour" )
                             {
@@ -314,7 +315,7 @@ public class XmlData : MonoBehaviour
                             }
                             else if( starNodeContent.Name == "size" )
                             {
-                                size = float.Parse( starNodeContent.InnerText );
+                                size = float.Parse( starNodeContent.InnerText, CultureInfo.InvariantCulture );
                             }
                         }
 
@@ -398,15 +399,15 @@ public class XmlData : MonoBehaviour
                         {
                             if( starNodeContent.Name == "posX" )
                             {
-                                starX = float.Parse( starNodeContent.InnerText );
+                                starX = float.Parse( starNodeContent.InnerText, CultureInfo.InvariantCulture );
                             }
                             else if( starNodeContent.Name == "posY" )
                             {
-                                starY = float.Parse( starNodeContent.InnerText );
+                                starY = float.Parse( starNodeContent.InnerText, CultureInfo.InvariantCulture );
                             }
                             else if( starNodeContent.Name == "size" )
                             {
-                                size = float.Parse( starNodeContent.InnerText );
+                                size = float.Parse( starNodeContent.InnerText, CultureInfo.InvariantCulture );
                             }
                         }
 

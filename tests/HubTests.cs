@@ -84,10 +84,12 @@ public class HubTests
         Assert.Equal( new[] { "A New Family" }, StageLabels() );
         Assert.Equal( "Select a moment in time.", Game.Text( "UI/TutorialTip/TipLabel" ) );
         Assert.Contains( "disabled", Game.Do( "click UI/Menu/StageButton" ) );
+        Game.Do( "click UI/Menu/SettingsButton", "click UI/Settings/OKButton" );
+        Assert.False( Game.Enabled( "UI/Menu/StageButton" ) );
 
         OpenHub( 11 );
         Game.Profile.SetLevelComplete( 4, true );
-        Game.Do( "click UI/Menu/Act1Button" );
+        Game.Do( "click UI/Menu/Act1Button", "click UI/Menu/SettingsButton", "click UI/Settings/OKButton" );
         Assert.True( Game.Enabled( "UI/Menu/StageButton#4" ) );
     }
 

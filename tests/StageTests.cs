@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -8,8 +9,14 @@ public class StageTests
     [Fact]
     public void LevelFileSetsUpTheStage()
     {
+        // A locale that writes decimals with a comma reads the same level files.
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
         Game.Start();
         Game.Open( "Stargazing" );
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         StarBehaviour[] stars = Game.Stars( "Triangulum" ).ToArray();
         Assert.NotNull( stars[0].Selection );
         Assert.Equal( new Vector3( -4.0f, 1.0f, -1.0f ), stars[0].transform.position );
@@ -94,6 +101,7 @@ public class StageTests
     {
         Game.Stage( 0, 0 );
         Game.Find( "Triangulum" );
+        Assert.True( Game.At( "UI/OSD/Box" ).activeSelf );
         Transform box = Game.At( "UI/OSD/Box" ).transform;
         Assert.Equal( new Vector3( 297.0f, 207.0f, 1.0f ), box.localScale );
         Assert.Equal( new Vector3( -45.0f, 45.0f, 0.0f ), box.localPosition );
@@ -223,6 +231,9 @@ public class StageTests
             Game.Do( "drag 1200 100 100 700" );
         Assert.InRange( Camera.main.transform.position.x, 0.0f, 14.3f - 3.0f * 16.0f / 9.0f );
         Assert.InRange( Camera.main.transform.position.y, -8.0f, 8.8f - 3.0f );
+        float edge = Camera.main.transform.position.x;
+        Game.Do( "drag 640 360 700 360" );
+        Assert.True( Camera.main.transform.position.x < edge );
 
         Game.Do( "zoom 1040 360 740 360" );
         Assert.Equal( 8.0f, Camera.main.orthographicSize );

@@ -79,7 +79,7 @@ public class TitleTests
     }
 
     [Fact]
-    public void ProfileFileSurvivesRestartAndEmptyFileIsReplaced()
+    public void ProfileFileSurvivesRestartAndEmptyOrBrokenFileIsReplaced()
     {
         Game.Start();
         Game.Profile.currentTier = 3;
@@ -92,6 +92,10 @@ public class TitleTests
         Assert.False( Game.Profile.newProfile );
 
         File.WriteAllText( Game.ProfilePath, string.Empty );
+        Game.Open( "Title" );
+        Assert.Contains( "<currentTier>3</currentTier>", File.ReadAllText( Game.ProfilePath ) );
+
+        File.WriteAllText( Game.ProfilePath, "<Profile><currentTier>3" );
         Game.Open( "Title" );
         Assert.Contains( "<currentTier>3</currentTier>", File.ReadAllText( Game.ProfilePath ) );
     }

@@ -52,6 +52,7 @@ public class ProfileManager : MonoBehaviour
                     readerSettings.ProhibitDtd = true;
                     readerSettings.XmlResolver = null;
 
+                    bool readable = true;
                     try
                     {
                         using( XmlReader xmlReader = XmlReader.Create( fileStream, readerSettings ) )
@@ -60,15 +61,13 @@ public class ProfileManager : MonoBehaviour
                     catch( System.InvalidOperationException )
                     {
                         Debug.Log( "data could not be loaded" );
-                        fileStream.Close();
-                        Save( false );
-                        return;
+                        readable = false;
                     }
 
                     // An unreadable, empty or missing file is overwritten with the current
                     // profile, which may still be null here. The read stream is closed first so
                     // that Save can open the file for writing.
-                    if( s_activeProfile == null )
+                    if( !readable || s_activeProfile == null )
                     {
                         fileStream.Close();
                         Save( false );
